@@ -1,0 +1,8 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Web.Script.Serialization;
+using System.Windows.Forms;
+namespace Dorlerio {
+static class UpdaterProgram{[STAThread]static int Main(string[] args){Application.EnableVisualStyles();try{if(args.Length!=1)throw new IOException("Updater bitte über das Studio starten.");UpdateJob job=new JavaScriptSerializer().Deserialize<UpdateJob>(File.ReadAllText(args[0]));UpdateCore.Validate(job.release);string exe=Path.GetFullPath(Path.Combine(job.root,"RENRENOR-Modding.exe"));try{using(Process p=Process.GetProcessById(job.pid)){if(!string.Equals(p.MainModule.FileName,exe,StringComparison.OrdinalIgnoreCase))throw new IOException("Startendes Programm stimmt nicht überein.");if(!p.WaitForExit(30000))throw new IOException("Studio wurde nicht beendet. Es wurde nichts verändert.");}}catch(ArgumentException){}foreach(Process p in Process.GetProcessesByName("RENRENOR-Modding")){using(p){if(string.Equals(p.MainModule.FileName,exe,StringComparison.OrdinalIgnoreCase))throw new IOException("Bitte weitere Studio-Fenster schließen und erneut versuchen.");}}using(new FileStream(Path.Combine(job.root,".renrenor-update.lock"),FileMode.OpenOrCreate,FileAccess.ReadWrite,FileShare.None))UpdateCore.Apply(job);ProcessStartInfo info=new ProcessStartInfo(exe);info.WorkingDirectory=job.root;info.UseShellExecute=true;Process.Start(info);return 0;}catch(Exception ex){MessageBox.Show("Update nicht abgeschlossen: "+ex.Message+"\nBitte das Studio erneut öffnen. Falls nötig, das aktuelle ZIP von studio-updates.example in einen neuen Ordner entpacken.","RENRENOR · Update",MessageBoxButtons.OK,MessageBoxIcon.Warning);return 1;}}}
+}
