@@ -10,7 +10,7 @@ namespace Dorlerio {
 public sealed class StudioRelease { public string version; public string sha256; public string date; public long bytes; public Dictionary<string,string> files; public string[] notes; }
 public sealed class UpdateJob { public string root; public string zip; public string oldHash; public int pid; public StudioRelease release; }
 public static class UpdateCore {
-        public const string Origin = "https://studio-updates.example/downloads/";
+        public static string Origin { get { return Environment.GetEnvironmentVariable("RENRENOR_UPDATE_ORIGIN") ?? "https://studio-updates.example/downloads/"; } }
         public const string Current = "0.43";
         public static readonly string[] Allowed = new[] {"RENRENOR-Modding.exe","RENRENOR-Updater.exe","START-HIER.txt","assets/RENRENOR.png","assets/RENRENOR.ico","overlay/luaPluginScript.lua","assets/satisfactory/RENRENORForge/RENRENORForge.uplugin","assets/satisfactory/RENRENORForge/Binaries/Win64/FactoryGameSteam-RENRENORForge-Win64-Shipping.dll","assets/satisfactory/RENRENORForge/Binaries/Win64/FactoryGameSteam-Win64-Shipping.modules","assets/satisfactory/RENRENORForge/Content/Paks/Windows/RENRENORForgeFactoryGame-Windows.pak","assets/satisfactory/RENRENORForge/Content/Paks/Windows/RENRENORForgeFactoryGame-Windows.ucas","assets/satisfactory/RENRENORForge/Content/Paks/Windows/RENRENORForgeFactoryGame-Windows.utoc"};
         sealed class Client:WebClient{protected override WebRequest GetWebRequest(Uri uri){WebRequest request=base.GetWebRequest(uri);request.Timeout=15000;HttpWebRequest h=request as HttpWebRequest;if(h!=null){h.AllowAutoRedirect=false;h.ReadWriteTimeout=15000;}return request;}}
